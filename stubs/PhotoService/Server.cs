@@ -26,6 +26,8 @@ namespace PhotoService
         }
 
         private const int maxPerPage = 100;
+        // Text drawing in Mono's System.Drawing crashes when threads draw at once.
+        private static readonly object drawing = new object();
         private static List<Photo> catalogue = readCatalogue(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "photos.txt"));
 
         /// <summary>
@@ -39,14 +41,14 @@ namespace PhotoService
         }
 
         /// <summary>
-        /// Answers each connection on a pool thread; returns when the listener is stopped.
+        /// Answers each connection on a thread of its own; returns when the listener is stopped.
         /// </summary>
         public static void serve(TcpListener listener)
         {
             try
             {
                 while (true)
-                    ThreadPool.QueueUserWorkItem(answer, listener.AcceptTcpClient());
+                    new Thread(answer) { IsBackground = true }.Start(listener.AcceptTcpClient());
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
@@ -238,6 +240,7 @@ namespace PhotoService
         private static byte[] drawPhoto(Photo p, int width, int height)
         {
             long n = long.Parse(p.id);
+            lock (drawing)
             using (Bitmap b = new Bitmap(width, height))
             using (Graphics g = Graphics.FromImage(b))
             using (Font font = new Font(FontFamily.GenericSansSerif, width < 100 ? 7 : 12))
