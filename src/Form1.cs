@@ -664,9 +664,9 @@ namespace flickr_Mobile
                 mosaicStopIcon = imageCount - 1;
 
             getIconsStart(imageStartIndex, mosaicStopIcon);
-            // When the grid fills, the break leaves i on the last box placed, so mosaicEnd is the
-            // last photo shown and the down arrow starts one past it.
-            mosaicEnd = mosaicStart + i;
+            // mosaicStopIcon is the last photo shown, whether the grid fills or the photos run out
+            // first, so the down arrow starts one past it.
+            mosaicEnd = mosaicStopIcon;
             showMosaicNumbers(mosaicStart + 1, mosaicEnd + 1);
         }
 
@@ -1002,12 +1002,12 @@ namespace flickr_Mobile
                         case (37):              // left arrow
                             pSelectIcon = mosaicSelectedIcon - 1;
                             if (pSelectIcon < 0)
-                                pSelectIcon = mosaicMaxSize - 1;
+                                pSelectIcon = mosaicEnd - mosaicStart;
                             setSelectedIcon(pSelectIcon);
                             break;
                         case (39):              // right arrow
                             pSelectIcon = mosaicSelectedIcon + 1;
-                            if (pSelectIcon >= mosaicMaxSize)
+                            if (pSelectIcon > mosaicEnd - mosaicStart)
                                 pSelectIcon = 0;
                             setSelectedIcon(pSelectIcon);
                             break;
