@@ -629,8 +629,8 @@ namespace flickr_Mobile
             fromLeft = (panelMosaic.Width - 2 - (imageWidth * (boxWidth + 2) )) / 2;
             mosaicMaxSize = imageWidth * imageHeight;
 
-            // clear old stuff
-            for (i = 0; i < imageWidth * imageHeight; i++)
+            // clear old stuff, also the boxes of a larger grid before a resize
+            for (i = 0; i < maxImages; i++)
                 if (pictureIcon[i] != null)
                     pictureIcon[i].Dispose();
 

@@ -188,8 +188,10 @@ namespace flickr_Mobile
             {
                 // get next word
                 int wordEnd = source.IndexOf(' ');
+                // Only the line being filled is measured: the text after the last line break.
+                string line = result.Substring(result.LastIndexOf('\n') + 1);
                 // The width check leaves out the space that follows the word.
-                if (wordEnd >= 0 && parentGraphics.MeasureString(result+ source.Substring(0,wordEnd), parentFont).Width <= parentWidth)
+                if (wordEnd >= 0 && parentGraphics.MeasureString(line + source.Substring(0,wordEnd), parentFont).Width <= parentWidth)
                 {
                     result = result + source.Substring(0, wordEnd) + ' ';
                     source = source.Substring(wordEnd + 1);
@@ -197,14 +199,15 @@ namespace flickr_Mobile
                 else
                 {
                     // can't wrap to next word (or at least no next word), split
-                    if (result !="")
+                    if (line !="")
                         result = result.Substring(0, result.Length-1) + newline;
                     else
                     {
-                        // Only reached when result is empty: characters move one at a time until
+                        // Only reached when the line is empty: characters move one at a time until
                         // the line reaches the width.
-                        while (parentGraphics.MeasureString(result, parentFont).Width < parentWidth)
+                        while (parentGraphics.MeasureString(line, parentFont).Width < parentWidth)
                         {
+                            line += source.Substring(0,1);
                             result += source.Substring(0,1);
                             source = source.Substring(1);
                         } 
