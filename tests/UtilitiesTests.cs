@@ -16,5 +16,12 @@ namespace flickrMobile.Tests
             Assert.Equal("", Utilities.parseTaggedString(xml, "<photo ", "</photo>"));
             Assert.Equal("", Utilities.parseTaggedString(xml, "id=\"43", '#'));
         }
+
+        [Fact]
+        public void GetFileDirectoryKeepsTheTextUpToTheLastBackslash()
+        {
+            Assert.Equal("\\Storage Card\\My Pictures\\", Utilities.getFileDirectory("\\Storage Card\\My Pictures\\42.jpg"));
+            Assert.Equal("", Utilities.getFileDirectory("42.jpg"));
+        }
     }
 }

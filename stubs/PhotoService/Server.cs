@@ -43,7 +43,7 @@ namespace PhotoService
         /// <summary>
         /// Answers each connection on a thread of its own; returns when the listener is stopped.
         /// </summary>
-        public static void serve(TcpListener listener)
+        private static void serve(TcpListener listener)
         {
             try
             {
