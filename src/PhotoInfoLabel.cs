@@ -203,21 +203,21 @@ namespace flickr_Mobile
                         result = result.Substring(0, result.Length-1) + newline;
                     else
                     {
-                        // Only reached when the line is empty: characters move one at a time until
-                        // the line reaches the width.
-                        while (parentGraphics.MeasureString(line, parentFont).Width < parentWidth)
+                        // Only reached when the line is empty: characters move one at a time while
+                        // the next one and the hyphen still fit.
+                        do
                         {
                             line += source.Substring(0,1);
                             result += source.Substring(0,1);
                             source = source.Substring(1);
-                        } 
+                        } while (parentGraphics.MeasureString(line + source.Substring(0,1) + '-', parentFont).Width <= parentWidth);
                         result += '-' + newline;
                     }
                 }
             }
-            // What is left fits, so it becomes the last line. The trim drops the leading break
-            // added when result was empty.
-            result = result +newline+ source;
+            // What is left fits, so it becomes the last line, after the break that ends a cut
+            // word. The trim drops the leading break added when result was empty.
+            result = result.TrimEnd('\r', '\n') +newline+ source;
             result = result.Trim(new char[] { ' ', '\r', '\n' });
             return result;
         }

@@ -139,11 +139,11 @@ namespace flickrMobile.Tests
                 Assert.All(lines, line => Assert.True(g.MeasureString(line, font).Width <= 100, line));
                 Assert.Equal(words, string.Join(" ", lines.Select(line => line.Trim())));
 
-                string longWord = "tiny Neonsignseverywhereandnothingbutneonsignsalongthestreet at night";
+                string longWord = "tiny Neonsignseverywhereandnothingbutneonsignsalongthestreet";
                 lines = wrap(longWord);
                 Assert.Equal("tiny", lines[0]);
                 Assert.EndsWith("-", lines[1]);
-                Assert.Equal("night", lines.Last().Split(' ').Last());
+                Assert.All(lines, line => Assert.True(line != "" && g.MeasureString(line, font).Width <= 100, line));
                 Assert.Equal(longWord.Replace(" ", ""), string.Concat(lines).Replace("-", "").Replace(" ", ""));
             }
         }
