@@ -111,12 +111,17 @@ namespace flickrMobile.Tests
         /// </summary>
         public void Click(string menuItem) { Post(() => Field<MenuItem>(menuItem).PerformClick()); }
 
-        public void ClickOn(Control c) { Ui(() => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty })); }
+        public void ClickOn(Control c) { Ui(() => Call(c, "OnClick", EventArgs.Empty)); }
 
-        public void Key(Keys key)
+        public void Key(Keys key) { Ui(() => Call(form, "OnKeyDown", new KeyEventArgs(key))); }
+
+        /// <summary>
+        /// Calls a non-public instance method of the target, chosen by the types of the arguments.
+        /// </summary>
+        public static object Call(object target, string method, params object[] args)
         {
-            Ui(() => typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(form, new object[] { new KeyEventArgs(key) }));
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null,
+                args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
         }
 
         public string PhotoNumber { get { return Ui(() => Field<Label>("labelPhotoNumber").Text); } }

@@ -77,8 +77,7 @@ namespace flickrMobile.Tests
                 // Left stops on the first photo; nextPicture wraps to the last.
                 run.Key(Keys.Left);
                 Assert.Equal(0, run.Field<int>("imageNumber"));
-                run.Ui(() => typeof(Form1).GetMethod("nextPicture", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance,
-                    null, new[] { typeof(int) }, null).Invoke(run.Form, new object[] { -1 }));
+                run.Ui(() => FormRunner.Call(run.Form, "nextPicture", -1));
                 run.WaitForPhoto("Moulin Rouge");
                 Assert.Equal("12/12", run.PhotoNumber);
                 Assert.False(run.Ui(() => run.Field<MenuItem>("menuItemNext").Enabled));

@@ -14,12 +14,6 @@ namespace flickrMobile.Tests
     /// </summary>
     public class RuleTests
     {
-        private static object call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null,
-                args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
-        }
-
         private static T field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
@@ -57,13 +51,13 @@ namespace flickrMobile.Tests
         {
             Form1 form = bareForm();
             string page = "<rsp stat=\"ok\"><photos>" + string.Concat(Enumerable.Range(0, 101).Select(i => "<photo id=\"" + i + "\" title=\"t" + i + "\" />")) + "</photos></rsp>";
-            Assert.Equal(100, call(form, "createImagesList", page));
+            Assert.Equal(100, FormRunner.Call(form, "createImagesList", page));
             flickrPhoto[] list = field<flickrPhoto[]>(form, "flickrPhotosList");
             Assert.Equal(Enumerable.Range(0, 100).Select(i => i.ToString()), list.Select(p => p.id));
             Assert.Equal("t99", list[99].title);
 
-            Assert.Equal(2, call(form, "createImagesList", "<photos><photo id=\"a\" /><photo id=\"b\" /></photos>"));
-            Assert.Equal(0, call(form, "createImagesList", "<rsp stat=\"fail\"><err code=\"3\" /></rsp>"));
+            Assert.Equal(2, FormRunner.Call(form, "createImagesList", "<photos><photo id=\"a\" /><photo id=\"b\" /></photos>"));
+            Assert.Equal(0, FormRunner.Call(form, "createImagesList", "<rsp stat=\"fail\"><err code=\"3\" /></rsp>"));
         }
 
         [Fact]
@@ -72,13 +66,13 @@ namespace flickrMobile.Tests
             Form1 form = bareForm();
             searchParameters search = new searchParameters();
             search.searchTags = new[] { "paris", "night" };
-            Assert.Equal("&tags=paris,night&tag_mode=any", call(form, "createQueryString", search));
+            Assert.Equal("&tags=paris,night&tag_mode=any", FormRunner.Call(form, "createQueryString", search));
 
             search.searchMode = 1;
             search.searchBackMonths = 3;
             DateTime back = DateTime.Now.AddMonths(-3);
-            Assert.Equal(back.Year + "-" + back.Month, call(form, "getMinDate", 3));
-            Assert.Equal("&tags=paris,night&tag_mode=all&min_taken_date=" + back.Year + "-" + back.Month, call(form, "createQueryString", search));
+            Assert.Equal(back.Year + "-" + back.Month, FormRunner.Call(form, "getMinDate", 3));
+            Assert.Equal("&tags=paris,night&tag_mode=all&min_taken_date=" + back.Year + "-" + back.Month, FormRunner.Call(form, "createQueryString", search));
         }
 
         private static flickrPhoto cached(int bytes, int secondsAgo)
@@ -95,13 +89,13 @@ namespace flickrMobile.Tests
         public void CacheLevelCheckFreesTheOlderHalfFrom400000UntilUnder300000()
         {
             Form1 form = bareForm(cached(200000, 60), cached(199999, 50));
-            call(form, "cacheLevelCheck");
+            FormRunner.Call(form, "cacheLevelCheck");
             Assert.All(field<flickrPhoto[]>(form, "flickrPhotosList").Take(2), p => Assert.True(p.gotImage));
 
             // Older than the cutoff (30 s back): the first three; freeing stops under 300000.
             flickrPhoto[] photos = { cached(200000, 60), cached(200000, 55), cached(200000, 50), cached(50000, 1) };
             form = bareForm(photos);
-            call(form, "cacheLevelCheck");
+            FormRunner.Call(form, "cacheLevelCheck");
             Assert.Equal(new[] { false, false, true, true }, photos.Select(p => p.gotImage));
         }
 
@@ -115,8 +109,8 @@ namespace flickrMobile.Tests
         {
             using (PhotoInfoLabel l = label())
             {
-                Assert.Equal("a bold link", call(l, "cleanUpDescription", "a &lt;b&gt;bold&lt;/b&gt; &lt;a href=\"x\"&gt;link&lt;/a&gt;"));
-                Assert.Equal("a &lt;b unclosed", call(l, "cleanUpDescription", "a &lt;b unclosed"));
+                Assert.Equal("a bold link", FormRunner.Call(l, "cleanUpDescription", "a &lt;b&gt;bold&lt;/b&gt; &lt;a href=\"x\"&gt;link&lt;/a&gt;"));
+                Assert.Equal("a &lt;b unclosed", FormRunner.Call(l, "cleanUpDescription", "a &lt;b unclosed"));
             }
         }
 
@@ -129,7 +123,7 @@ namespace flickrMobile.Tests
             {
                 Func<string, string[]> wrap = text =>
                 {
-                    Task<object> run = Task.Run(() => call(l, "wrapTextToWidth", text, g, font, 100));
+                    Task<object> run = Task.Run(() => FormRunner.Call(l, "wrapTextToWidth", text, g, font, 100));
                     Assert.True(run.Wait(5000), "the wrap ends");
                     return ((string)run.Result).Split(new[] { "\r\n" }, StringSplitOptions.None);
                 };
