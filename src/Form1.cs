@@ -222,6 +222,7 @@ namespace flickr_Mobile
             pictureBox1.Height = ClientRectangle.Height;
  
             formSize = Size;
+            Resize -= new EventHandler(this.Form1_Resize);
             Resize += new EventHandler(this.Form1_Resize);
         }
 
@@ -271,6 +272,8 @@ namespace flickr_Mobile
                 queryString = "&user_id=" + flickrPhotosList[imageNumber].owner;
             else queryString = createQueryString(searchParams);
 
+            // The count goes first, so the UI thread reads none of the list while it is flushed.
+            imageCount = 0;
             // flush old list
             for (int i = 0; i < maxImages; i++)                  // max number of images
                 if (flickrPhotosList[i] != null)
@@ -356,6 +359,9 @@ namespace flickr_Mobile
         }
 
         private void queueImage(flickrPhoto fPhoto) {
+            // A search that found nothing leaves no photo to show.
+            if (fPhoto == null)
+                return;
             // Trimmed before a fetch adds to the cache.
             cacheLevelCheck();
             if (!fPhoto.gotImage)
@@ -400,8 +406,9 @@ namespace flickr_Mobile
                 // mainImage and reading continues until the stream returns 0 bytes.
                 asReadObj.buffer = new Byte[maxPhotoSize];
                 asReadObj.fPhoto = fPhoto;
-                // A fresh stream per request, so chunks always append to an empty image.
-                asReadObj.fPhoto.mainImage = new System.IO.MemoryStream();
+                // A fresh stream per request, so chunks always append to an empty image. The photo
+                // gets it when it is complete, so a second request for it writes to its own.
+                asReadObj.mainImage = new System.IO.MemoryStream();
 
                 WebRequest photoRequest = WebRequest.Create(photoUrl);
                 WebResponse photoResponse = photoRequest.GetResponse();
@@ -436,12 +443,13 @@ namespace flickr_Mobile
                 // handed to the UI thread.
                 if (bytesRead > 0)
                 {
-                    req.fPhoto.mainImage.Write(req.buffer, 0, bytesRead);
+                    req.mainImage.Write(req.buffer, 0, bytesRead);
                     req.asyncInputStream.BeginRead(req.buffer, 0, req.buffer.Length, new AsyncCallback(receiveImageHandler), req);
 
                 }
                 else
                 {
+                    req.fPhoto.mainImage = req.mainImage;
                     req.fPhoto.gotImage = true;
                     req.asyncInputStream.Close();
 
@@ -538,6 +546,7 @@ namespace flickr_Mobile
 
                 fPhoto.iconImage = new MemoryStream();
                 flickrThumbImage.Save(fPhoto.iconImage, System.Drawing.Imaging.ImageFormat.Jpeg);
+                flickrThumbImage.Dispose();
 
                 flickrThumbReceiveStream.Close();
                 flickrThumbResponse.Close();
@@ -553,6 +562,8 @@ namespace flickr_Mobile
             {
                 MessageBox.Show(e.ToString(), "Icon fetch error");
                 fPhoto.gotIcon = false;
+                // The box stays grey, but the page's count still goes down and the next fetch starts.
+                this.BeginInvoke(mosaicImageToPictureD, new object[] { flickrImageSearchIndex - mosaicStart, flickrImageSearchIndex });
             }
         }
 
@@ -778,13 +789,13 @@ namespace flickr_Mobile
         }
 
         private void mosaicImageToPicture(int iconNumber, int iconImageNumber) {
-            if (pictureIcon[iconNumber] != null) {
+            if (flickrPhotosList[iconImageNumber].gotIcon && pictureIcon[iconNumber] != null) {
                 pictureIcon[iconNumber].Image = new Bitmap(flickrPhotosList[iconImageNumber].iconImage);
                 pictureIcon[iconNumber].BackColor = Color.Black;
                 pictureIcon[iconNumber].Show();
             }
-            // Decremented even when the box is gone, so the count still reaches zero. At zero the
-            // wait cursor clears and box 0 is selected.
+            // Decremented even when the box is gone or its fetch failed, so the count still
+            // reaches zero. At zero the wait cursor clears and box 0 is selected.
             iconsStillBeingFetched--;
             if (iconsStillBeingFetched == 0)
             {
@@ -805,7 +816,9 @@ namespace flickr_Mobile
         }
 
         private void mainImageToPicture(PictureBox pBox, flickrPhoto fPhoto) {
-            pBox.Image = new Bitmap(fPhoto.mainImage);
+            // A photo that arrives after the user moved on stays loaded but is not shown.
+            if (fPhoto == flickrPhotosList[imageNumber])
+                pBox.Image = new Bitmap(fPhoto.mainImage);
             Cursor.Current = Cursors.Default;
         }
 
@@ -996,7 +1009,9 @@ namespace flickr_Mobile
                             createMosaic(mosaicStart);
                             break;
                         case (40):              // down arrow
-                            mosaicStart = mosaicEnd + 1; 
+                            // The last page stays, as Up stays on the first.
+                            if (mosaicEnd < imageCount - 1)
+                                mosaicStart = mosaicEnd + 1; 
                             createMosaic(mosaicStart);
                             break;
                         case (37):              // left arrow
@@ -1100,7 +1115,7 @@ namespace flickr_Mobile
         private void menuItemMoreUser_Click(object sender, EventArgs e)
         {
             specificUser = true;
-            flickrImageQuery(true);
+            startFlickrImageQueryThread();
         }
 
         private void menuItemHelp_Click(object sender, EventArgs e)

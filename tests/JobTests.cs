@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using flickr_Mobile;
 using ScreenOrientation = Microsoft.WindowsCE.Forms.ScreenOrientation;
@@ -87,6 +88,13 @@ namespace flickrMobile.Tests
 
                 run.ClickOn(run.Field<PictureBox>("pictureBox1"));
                 run.WaitForPhoto(firstParis);
+
+                // A photo that arrives after the user moved on is not shown.
+                Image shown = run.Ui(() => run.Field<PictureBox>("pictureBox1").Image);
+                flickrPhoto later = run.Field<flickrPhoto[]>("flickrPhotosList")[5];
+                run.Ui(() => FormRunner.Call(run.Form, "getFlickrPhoto", later));
+                run.Until(() => later.gotImage, "the photo");
+                Assert.Same(shown, run.Ui(() => run.Field<PictureBox>("pictureBox1").Image));
             }
         }
 
@@ -117,12 +125,18 @@ namespace flickrMobile.Tests
             using (FormRunner run = new FormRunner())
             {
                 run.WaitForPhoto(firstParis);
+                // A thumbnail that fails to load leaves its box grey and the page usable.
+                run.Field<flickrPhoto[]>("flickrPhotosList")[2].secret = "gone";
                 run.Key(Keys.Up);
+                run.Press(run.Dialog("Icon fetch error"), "OK");
                 run.WaitForMosaic();
                 Assert.Equal("1-9/12", run.MosaicNumber);
                 Assert.Equal(Color.White, run.Ui(() => run.Field<PictureBox[]>("pictureIcon")[0].BackColor));
 
                 // The last page holds photos 10 to 12 only: Right wraps over its 3 boxes.
+                run.Key(Keys.Down);
+                run.WaitForMosaic();
+                Assert.Equal("10-12/12", run.MosaicNumber);
                 run.Key(Keys.Down);
                 run.WaitForMosaic();
                 Assert.Equal("10-12/12", run.MosaicNumber);
@@ -185,6 +199,8 @@ namespace flickrMobile.Tests
                 Assert.Equal("No pictures with these tags!", run.MessageText(message));
                 run.Press(message, "OK");
                 run.Press(run.Dialog("Search tags"), "Cancel");
+                run.ClickOn(run.Field<PictureBox>("pictureBox1"));
+                Assert.Equal(0, run.Field<int>("imageCount"));
             }
         }
 
@@ -263,6 +279,24 @@ namespace flickrMobile.Tests
                 run.Click("menuItemAbout");
                 Form about = run.Dialog("flickr mobile");
                 Assert.Equal("Version 0.4.4\nThis version is free for non-commercial use.\nUsed image cache: " + kBytes + " KBytes", run.MessageText(about));
+                run.Press(about, "OK");
+
+                // A search that fails leaves no photo behind, and About counts none.
+                IWebProxy service = WebRequest.DefaultWebProxy;
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+                try
+                {
+                    run.Click("menuItemSearchTags");
+                    run.Press(run.Dialog("Search tags"), "OK");
+                    run.Press(run.Dialog("Error getting flickr image list"), "OK");
+                }
+                finally
+                {
+                    WebRequest.DefaultWebProxy = service;
+                }
+                run.Click("menuItemAbout");
+                about = run.Dialog("flickr mobile");
+                Assert.EndsWith("Used image cache: 0 KBytes", run.MessageText(about));
                 run.Press(about, "OK");
             }
         }
