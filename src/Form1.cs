@@ -999,34 +999,34 @@ namespace flickr_Mobile
                     break;
                 case (OpMode.Mosaic):
                     int pSelectIcon;
-                    switch (e.KeyValue)
+                    switch (e.KeyCode)
                     {
-                        case (38):              // up arrow 
+                        case (Keys.Up):
                             // Clamped so paging up from the first screens lands on photo 0.
                             mosaicStart -= mosaicMaxSize;             //only complete screens
                             if (mosaicStart < 0)
                                 mosaicStart = 0;
                             createMosaic(mosaicStart);
                             break;
-                        case (40):              // down arrow
+                        case (Keys.Down):
                             // The last page stays, as Up stays on the first.
                             if (mosaicEnd < imageCount - 1)
                                 mosaicStart = mosaicEnd + 1; 
                             createMosaic(mosaicStart);
                             break;
-                        case (37):              // left arrow
+                        case (Keys.Left):
                             pSelectIcon = mosaicSelectedIcon - 1;
                             if (pSelectIcon < 0)
                                 pSelectIcon = mosaicEnd - mosaicStart;
                             setSelectedIcon(pSelectIcon);
                             break;
-                        case (39):              // right arrow
+                        case (Keys.Right):
                             pSelectIcon = mosaicSelectedIcon + 1;
                             if (pSelectIcon > mosaicEnd - mosaicStart)
                                 pSelectIcon = 0;
                             setSelectedIcon(pSelectIcon);
                             break;
-                        case (13):              // carriage return
+                        case (Keys.Enter):
                             // Tag holds the absolute photo index, not the box position.
                             iconImageSelected((int)(pictureIcon[mosaicSelectedIcon].Tag));
                             break;
