@@ -23,13 +23,13 @@ namespace flickr_Mobile {
         /// </summary>
         private void InitializeComponent() {
             this.mainMenu1 = new System.Windows.Forms.MainMenu();
-            this.menuItem1 = new System.Windows.Forms.MenuItem();
+            this.menuItemFile = new System.Windows.Forms.MenuItem();
             this.menuItemAbout = new System.Windows.Forms.MenuItem();
             this.menuItem9 = new System.Windows.Forms.MenuItem();
             this.menuItemHelp = new System.Windows.Forms.MenuItem();
             this.menuItem7 = new System.Windows.Forms.MenuItem();
             this.menuItemExit = new System.Windows.Forms.MenuItem();
-            this.menuItem3 = new System.Windows.Forms.MenuItem();
+            this.menuItemPictures = new System.Windows.Forms.MenuItem();
             this.menuItemNext = new System.Windows.Forms.MenuItem();
             this.menuItemPrevious = new System.Windows.Forms.MenuItem();
             this.menuItem6 = new System.Windows.Forms.MenuItem();
@@ -40,7 +40,7 @@ namespace flickr_Mobile {
             this.menuItemFlickrPage = new System.Windows.Forms.MenuItem();
             this.menuItemMode = new System.Windows.Forms.MenuItem();
             this.menuItemPhotoOrMosaic = new System.Windows.Forms.MenuItem();
-            this.menuItem5 = new System.Windows.Forms.MenuItem();
+            this.menuItemScreen = new System.Windows.Forms.MenuItem();
             this.menuItemScreenOrientation = new System.Windows.Forms.MenuItem();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.menuItemSavePicture = new System.Windows.Forms.MenuItem();
@@ -49,21 +49,21 @@ namespace flickr_Mobile {
             // 
             // mainMenu1
             // 
-            this.mainMenu1.MenuItems.Add(this.menuItem1);
-            this.mainMenu1.MenuItems.Add(this.menuItem3);
+            this.mainMenu1.MenuItems.Add(this.menuItemFile);
+            this.mainMenu1.MenuItems.Add(this.menuItemPictures);
             this.mainMenu1.MenuItems.Add(this.menuItemMode);
-            this.mainMenu1.MenuItems.Add(this.menuItem5);
+            this.mainMenu1.MenuItems.Add(this.menuItemScreen);
             // 
-            // menuItem1
+            // menuItemFile
             // 
-            this.menuItem1.MenuItems.Add(this.menuItemSavePicture);
-            this.menuItem1.MenuItems.Add(this.menuItem10);
-            this.menuItem1.MenuItems.Add(this.menuItemAbout);
-            this.menuItem1.MenuItems.Add(this.menuItem9);
-            this.menuItem1.MenuItems.Add(this.menuItemHelp);
-            this.menuItem1.MenuItems.Add(this.menuItem7);
-            this.menuItem1.MenuItems.Add(this.menuItemExit);
-            this.menuItem1.Text = "File";
+            this.menuItemFile.MenuItems.Add(this.menuItemSavePicture);
+            this.menuItemFile.MenuItems.Add(this.menuItem10);
+            this.menuItemFile.MenuItems.Add(this.menuItemAbout);
+            this.menuItemFile.MenuItems.Add(this.menuItem9);
+            this.menuItemFile.MenuItems.Add(this.menuItemHelp);
+            this.menuItemFile.MenuItems.Add(this.menuItem7);
+            this.menuItemFile.MenuItems.Add(this.menuItemExit);
+            this.menuItemFile.Text = "File";
             // 
             // menuItemAbout
             // 
@@ -85,17 +85,17 @@ namespace flickr_Mobile {
             // 
             this.menuItemExit.Text = "Exit";
             // 
-            // menuItem3
+            // menuItemPictures
             // 
-            this.menuItem3.MenuItems.Add(this.menuItemNext);
-            this.menuItem3.MenuItems.Add(this.menuItemPrevious);
-            this.menuItem3.MenuItems.Add(this.menuItem6);
-            this.menuItem3.MenuItems.Add(this.menuItemSearchTags);
-            this.menuItem3.MenuItems.Add(this.menuItem8);
-            this.menuItem3.MenuItems.Add(this.menuItemMoreUser);
-            this.menuItem3.MenuItems.Add(this.menuItem4);
-            this.menuItem3.MenuItems.Add(this.menuItemFlickrPage);
-            this.menuItem3.Text = "Pictures";
+            this.menuItemPictures.MenuItems.Add(this.menuItemNext);
+            this.menuItemPictures.MenuItems.Add(this.menuItemPrevious);
+            this.menuItemPictures.MenuItems.Add(this.menuItem6);
+            this.menuItemPictures.MenuItems.Add(this.menuItemSearchTags);
+            this.menuItemPictures.MenuItems.Add(this.menuItem8);
+            this.menuItemPictures.MenuItems.Add(this.menuItemMoreUser);
+            this.menuItemPictures.MenuItems.Add(this.menuItem4);
+            this.menuItemPictures.MenuItems.Add(this.menuItemFlickrPage);
+            this.menuItemPictures.Text = "Pictures";
             // 
             // menuItemNext
             // 
@@ -138,10 +138,10 @@ namespace flickr_Mobile {
             // 
             this.menuItemPhotoOrMosaic.Text = "PhotoOrMosaic";
             // 
-            // menuItem5
+            // menuItemScreen
             // 
-            this.menuItem5.MenuItems.Add(this.menuItemScreenOrientation);
-            this.menuItem5.Text = "Screen";
+            this.menuItemScreen.MenuItems.Add(this.menuItemScreenOrientation);
+            this.menuItemScreen.Text = "Screen";
             // 
             // menuItemScreenOrientation
             // 
@@ -177,9 +177,9 @@ namespace flickr_Mobile {
 
         private System.Windows.Forms.MainMenu mainMenu1;
         private System.Windows.Forms.PictureBox pictureBox1;
-        private System.Windows.Forms.MenuItem menuItem1;
+        private System.Windows.Forms.MenuItem menuItemFile;
         private System.Windows.Forms.MenuItem menuItemExit;
-        private System.Windows.Forms.MenuItem menuItem3;
+        private System.Windows.Forms.MenuItem menuItemPictures;
         private System.Windows.Forms.MenuItem menuItemNext;
         private System.Windows.Forms.MenuItem menuItemPrevious;
         private System.Windows.Forms.MenuItem menuItem6;
@@ -190,7 +190,7 @@ namespace flickr_Mobile {
         private System.Windows.Forms.MenuItem menuItem7;
         private System.Windows.Forms.MenuItem menuItemMode;
         private System.Windows.Forms.MenuItem menuItemPhotoOrMosaic;
-        private System.Windows.Forms.MenuItem menuItem5;
+        private System.Windows.Forms.MenuItem menuItemScreen;
         private System.Windows.Forms.MenuItem menuItemScreenOrientation;
         private System.Windows.Forms.MenuItem menuItem8;
         private System.Windows.Forms.MenuItem menuItemMoreUser;
