@@ -22,7 +22,7 @@ namespace flickr_Mobile
         /// Caps the result list, the icon boxes and the fetch flags alike.
         /// </summary>
         private const int maxImages = 100;
-        private const int maxPhotoSize = 32000;
+        private const int photoReadChunkSize = 32000;
         private const int maxMosaicThreadPoolQ = 5;
         /// <summary>
         /// Byte totals from usedImageCacheSize. Trimming starts at the high ceiling and stops under
@@ -349,10 +349,10 @@ namespace flickr_Mobile
                 flickrPhotosList[i].parseImageItems(imageListItem);
 
                 // skip this record on page for next search
-                int nullP = sPage.IndexOf("<photo ");
+                int photoStart = sPage.IndexOf("<photo ");
                 // Skips past "<photo " (7 characters) so the next parse finds the following
                 // record. The parse above has just found one, so IndexOf does not return -1.
-                sPage = sPage.Substring(nullP + 7);
+                sPage = sPage.Substring(photoStart + 7);
             }
             // Results past maxImages are ignored.
             return maxImages;
@@ -404,7 +404,7 @@ namespace flickr_Mobile
                 asReadObj = new asyncReadObject();
                 // The buffer is one read chunk, not a size cap. Each chunk is appended to
                 // mainImage and reading continues until the stream returns 0 bytes.
-                asReadObj.buffer = new Byte[maxPhotoSize];
+                asReadObj.buffer = new Byte[photoReadChunkSize];
                 asReadObj.fPhoto = fPhoto;
                 // A fresh stream per request, so chunks always append to an empty image. The photo
                 // gets it when it is complete, so a second request for it writes to its own.
@@ -626,19 +626,19 @@ namespace flickr_Mobile
             int left_i = 0;
             // calculate picturebox dimensions
             
-            int imageHeight;
-            int imageWidth;
+            int iconRows;
+            int iconColumns;
             int boxHeight = 77;
             int boxWidth = 77;
 
             // Each box is 77 pixels plus a 2-pixel gap. Example: a 240x268 panel gives 238/79 = 3
             // columns and 266/79 = 3 rows, so 9 boxes. They are centred with fromLeft 0 and
             // fromTop 14.
-            imageHeight = (panelMosaic.Height - 2) / (boxHeight + 2);
-            imageWidth = (panelMosaic.Width - 2) / (boxWidth + 2);
-            fromTop = (panelMosaic.Height - 2 - (imageHeight * ( boxHeight + 2) )) / 2;      
-            fromLeft = (panelMosaic.Width - 2 - (imageWidth * (boxWidth + 2) )) / 2;
-            mosaicMaxSize = imageWidth * imageHeight;
+            iconRows = (panelMosaic.Height - 2) / (boxHeight + 2);
+            iconColumns = (panelMosaic.Width - 2) / (boxWidth + 2);
+            fromTop = (panelMosaic.Height - 2 - (iconRows * ( boxHeight + 2) )) / 2;      
+            fromLeft = (panelMosaic.Width - 2 - (iconColumns * (boxWidth + 2) )) / 2;
+            mosaicMaxSize = iconColumns * iconRows;
 
             // clear old stuff, also the boxes of a larger grid before a resize
             for (i = 0; i < maxImages; i++)
@@ -652,19 +652,19 @@ namespace flickr_Mobile
                 // mosaicStart as mosaicStartIcon, so it matches the loop's start.
                 pictureIcon[i].Tag = mosaicStart + i;
                 panelMosaic.Controls.Add(pictureIcon[i]);
-                pictureIcon[i].Click += new EventHandler(Form1_Click);
+                pictureIcon[i].Click += new EventHandler(pictureIcon_Click);
                 pictureIcon[i].Size = new Size(boxWidth, boxHeight);
                 pictureIcon[i].SizeMode = PictureBoxSizeMode.CenterImage;
                 pictureIcon[i].BackColor = Color.Gray;
                 pictureIcon[i].Left = (fromLeft + 2 + (left_i * (boxWidth + 2)));
                 pictureIcon[i].Top = (fromTop + 2 + (top_i * (boxHeight + 2)));
                 left_i++;
-                if (left_i == imageWidth)
+                if (left_i == iconColumns)
                 {
                     left_i = 0;
                     top_i++;
                 }
-                if (top_i == imageHeight)
+                if (top_i == iconRows)
                     break;                          // picture box full
             }
             cacheLevelCheck();
@@ -1058,7 +1058,7 @@ namespace flickr_Mobile
                             "flickr mobile");
         }
 
-        private void Form1_Click(object sender, EventArgs e)
+        private void pictureIcon_Click(object sender, EventArgs e)
         {
             if (iconsStillBeingFetched > 0)
                 return;

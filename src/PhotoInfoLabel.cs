@@ -143,15 +143,15 @@ namespace flickr_Mobile
         /// </summary>
         private string cleanUpDescription(string s)
         {
-            string link = "&lt;";
-            string aHref = "&gt;";
+            string tagOpen = "&lt;";
+            string tagClose = "&gt;";
             // extract info from flickr info html (http://www.flickr.com etc.)
-            int urli;
-            while ((urli = s.IndexOf(link)) >= 0)
+            int tagStart;
+            while ((tagStart = s.IndexOf(tagOpen)) >= 0)
             {
-                int href = s.IndexOf(aHref, urli);
-                if (href > urli)
-                    s = s.Substring(0, urli) + s.Substring(href + aHref.Length);
+                int tagEnd = s.IndexOf(tagClose, tagStart);
+                if (tagEnd > tagStart)
+                    s = s.Substring(0, tagStart) + s.Substring(tagEnd + tagClose.Length);
                 else
                     break;
             }
