@@ -517,8 +517,7 @@ namespace flickr_Mobile
 
         private string getMinDate(int nMonths)
         {
-            DateTime d = new DateTime();
-            d = DateTime.Now.AddMonths(-nMonths);
+            DateTime d = DateTime.Now.AddMonths(-nMonths);
             // The month is not zero-padded, so May gives "-5".
             return d.Year.ToString() + '-' + d.Month.ToString();
         }
@@ -620,7 +619,6 @@ namespace flickr_Mobile
             Cursor.Current = Cursors.WaitCursor;
             int fromLeft, fromTop;
             int i;
-            int imageStartIndex = mosaicStartIcon;
             int mosaicStopIcon;
             int top_i = 0;
             int left_i = 0;
@@ -674,7 +672,7 @@ namespace flickr_Mobile
             if (mosaicStopIcon > imageCount-1)
                 mosaicStopIcon = imageCount - 1;
 
-            getIconsStart(imageStartIndex, mosaicStopIcon);
+            getIconsStart(mosaicStartIcon, mosaicStopIcon);
             // mosaicStopIcon is the last photo shown, whether the grid fills or the photos run out
             // first, so the down arrow starts one past it.
             mosaicEnd = mosaicStopIcon;
@@ -852,8 +850,7 @@ namespace flickr_Mobile
             if (newSize < cacheHighCeiling)
                 return;
             // delete half of loaded images/icons
-            DateTime newestDate = new DateTime();
-            newestDate = DateTime.Now;
+            DateTime newestDate = DateTime.Now;
             
             // newestDate ends up holding the earliest fetch time among cached images and icons. It
             // stays at now when nothing is cached.
@@ -866,8 +863,7 @@ namespace flickr_Mobile
                     if (flickrPhotosList[i].lastIconFetchTime.CompareTo(newestDate) < 0)
                         newestDate = flickrPhotosList[i].lastIconFetchTime;
             }
-            DateTime nowTime = new DateTime();
-            nowTime = DateTime.Now;
+            DateTime nowTime = DateTime.Now;
             // Moves the cutoff halfway between the earliest fetch time found and now, and anything
             // fetched before it is released. Example: an earliest fetch 60 s ago gives a cutoff 30
             // s ago, so roughly the older half of the cache goes.
@@ -1063,8 +1059,7 @@ namespace flickr_Mobile
             if (iconsStillBeingFetched > 0)
                 return;
             PictureBox p = (PictureBox)sender;
-            int imageNumber = (int)p.Tag;
-            iconImageSelected(imageNumber);
+            iconImageSelected((int)p.Tag);
         }
 
         private void menuItemPhotoOrMosaic_Click(object sender, EventArgs e)

@@ -43,13 +43,12 @@ namespace flickr_Mobile
         /// </summary>
         public static string getFileDirectory(string fileName)
         {
-            string temp2, temp = fileName;
+            string temp = fileName;
             string baseDir="";
             int i;
             while ((i = temp.IndexOf('\\')) >= 0)
             {
-                temp2 = temp.Substring(0, i);
-                baseDir += temp2 + '\\';
+                baseDir += temp.Substring(0, i) + '\\';
                 temp = temp.Substring(i + 1);
             }
             return baseDir;
