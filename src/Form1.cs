@@ -850,34 +850,34 @@ namespace flickr_Mobile
             if (newSize < cacheHighCeiling)
                 return;
             // delete half of loaded images/icons
-            DateTime newestDate = DateTime.Now;
+            DateTime cutoffTime = DateTime.Now;
             
-            // newestDate ends up holding the earliest fetch time among cached images and icons. It
+            // cutoffTime ends up holding the earliest fetch time among cached images and icons. It
             // stays at now when nothing is cached.
             for (int i = 0; i < imageCount; i++)
             {
                 if (flickrPhotosList[i].gotImage)
-                    if (flickrPhotosList[i].lastImageFetchTime.CompareTo(newestDate) < 0)
-                        newestDate = flickrPhotosList[i].lastImageFetchTime;
+                    if (flickrPhotosList[i].lastImageFetchTime.CompareTo(cutoffTime) < 0)
+                        cutoffTime = flickrPhotosList[i].lastImageFetchTime;
                 if (flickrPhotosList[i].gotIcon)
-                    if (flickrPhotosList[i].lastIconFetchTime.CompareTo(newestDate) < 0)
-                        newestDate = flickrPhotosList[i].lastIconFetchTime;
+                    if (flickrPhotosList[i].lastIconFetchTime.CompareTo(cutoffTime) < 0)
+                        cutoffTime = flickrPhotosList[i].lastIconFetchTime;
             }
             DateTime nowTime = DateTime.Now;
             // Moves the cutoff halfway between the earliest fetch time found and now, and anything
             // fetched before it is released. Example: an earliest fetch 60 s ago gives a cutoff 30
             // s ago, so roughly the older half of the cache goes.
-            newestDate = newestDate.AddTicks((nowTime.Ticks - newestDate.Ticks) / 2);
+            cutoffTime = cutoffTime.AddTicks((nowTime.Ticks - cutoffTime.Ticks) / 2);
             for (int i = 0; i < imageCount; i++)
             {
-                if ((flickrPhotosList[i].gotImage) && (flickrPhotosList[i].lastImageFetchTime.CompareTo(newestDate) < 0))
+                if ((flickrPhotosList[i].gotImage) && (flickrPhotosList[i].lastImageFetchTime.CompareTo(cutoffTime) < 0))
                 {
                     newSize -= flickrPhotosList[i].mainImage.Length;
                     flickrPhotosList[i].mainImage.Close();
                     flickrPhotosList[i].mainImage = null;
                     flickrPhotosList[i].gotImage = false;
                 }
-                if ((flickrPhotosList[i].gotIcon) && (flickrPhotosList[i].lastIconFetchTime.CompareTo(newestDate) < 0))
+                if ((flickrPhotosList[i].gotIcon) && (flickrPhotosList[i].lastIconFetchTime.CompareTo(cutoffTime) < 0))
                 {
                     newSize -= flickrPhotosList[i].iconImage.Length;
                     flickrPhotosList[i].iconImage.Close();
