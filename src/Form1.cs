@@ -113,7 +113,7 @@ namespace flickr_Mobile
         {
             InitializeComponent();
             BackColor = Color.Black;
-            Text = "flickr mobile";
+            Text = flickrApplicationData.flickrProgTitle;
             Show();
             bool connectionProblem = false;
 
@@ -184,9 +184,9 @@ namespace flickr_Mobile
             // Screens under 300 pixels wide request the "_m" size. An empty suffix requests the
             // default size.
             if (this.Width < 300)
-                flickrSizeSuffixe = "_m";
+                flickrSizeSuffixe = flickrApplicationData.flickrSizeSuffixeS;
             else
-                flickrSizeSuffixe = "";
+                flickrSizeSuffixe = flickrApplicationData.flickrSizeSuffixeM;
             pictureBox1.Click += new EventHandler(pictureBox1_Click);
 
             // labelPhotoNumber
@@ -279,7 +279,7 @@ namespace flickr_Mobile
                 if (flickrPhotosList[i] != null)
                     flickrPhotosList[i] = null;
 
-            string queryPage = "http://api.flickr.com/services/rest/?method=flickr.photos.search&api_key=YOUR_FLICKR_API_KEY" +
+            string queryPage = "http://api.flickr.com/services/rest/?method=flickr.photos.search&api_key=" + flickrApplicationData.flickrAPIKey +
                                 queryString + "&privacy_filter=1";
 
             try
@@ -1048,10 +1048,10 @@ namespace flickr_Mobile
 
         private void menuItemAbout_Click(object sender, EventArgs e)
         {
-            MessageBox.Show("Version 0.4.4" + 
+            MessageBox.Show("Version " + flickrApplicationData.flickrProgVersion + 
                 '\n' + "This version is free for non-commercial use." +
                 '\n' + "Used image cache: " + (usedImageCacheSize() / 1000).ToString() + " KBytes",
-                            "flickr mobile");
+                            flickrApplicationData.flickrProgTitle);
         }
 
         private void pictureIcon_Click(object sender, EventArgs e)
