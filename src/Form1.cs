@@ -84,7 +84,7 @@ namespace flickr_Mobile
         Random randomPicNumber = new Random();
 
         // async variables
-        private delegate void flickrImageQueryReturnDelegate(string queryPage); 
+        private delegate void flickrImageQueryReturnDelegate(string imageListPage); 
         flickrImageQueryReturnDelegate flickrImageQueryReturnD;
         private string flickrSizeSuffixe;
         private asyncReadObject asReadObj;
@@ -307,9 +307,9 @@ namespace flickr_Mobile
 
         }
 
-        private void flickrImageQueryReturn(string queryPage)
+        private void flickrImageQueryReturn(string imageListPage)
         {
-            imageCount = createImagesList(queryPage);
+            imageCount = createImagesList(imageListPage);
             Cursor.Current = Cursors.Default;
 
 
